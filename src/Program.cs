@@ -66,6 +66,7 @@ namespace XANXSense
             catch (XmlException)
             {
                 Error("Cannot load XANX target file - XML exception.");
+                return;
             }
 
             // The XPath matches build elements under any builds element, at any depth.

@@ -82,7 +82,9 @@ namespace XANXSense.Tests
         [Theory]
         [InlineData("build/xslt/base/entities.xsl", null, "Cannot load necessary XSLTs from:")]
         [InlineData("build/targets.xml", null, "Cannot find XANX target file at:")]
-        [InlineData("build/targets.xml", "<targets><builds>", "Cannot load XANX target file - XML exception.")]
+        [InlineData("build/targets.xml", "<targets><builds><build name=\"Framework\"><sources><dir>topics</dir></sources>" +
+            "<assemblies><assembly dll=\"X.dll\"/></assemblies></build></builds></targets><targets/>",
+            "Cannot load XANX target file - XML exception.")]
         public void ReportsBrokenDocTeamTrees(string file, string content, string message)
         {
             var oBase = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
