@@ -196,8 +196,7 @@ namespace XANXSense
 
                 // create new XSLT processor and load the entities XSL
                 g_EntitiesXSLT = new XslCompiledTransform();
-                var oUrlResolver2 = new XmlUrlResolver();
-                g_EntitiesXSLT.Load(oEntitiesXSLT, oSettings, oUrlResolver2);
+                g_EntitiesXSLT.Load(oEntitiesXSLT, oSettings, oUrlResolver);
                 return true;
             }
 
